@@ -228,14 +228,14 @@ public static class Dogrulama
         return CihazImza.Gecerli;
     }
     /// <summary>
-    /// Only a list whose signature verified (Tamam) can revoke. Only Gecerli and ImzasizListede can
+    /// Only a list whose signature verified (Gecerli) can revoke. Only Gecerli and ImzasizListede can
     /// change; key revocation applies only to Gecerli, since unsigned devices have no key.
     /// </summary>
     public static CihazImza IptalUygula(CihazImza s, string seri, int kk,
         ListeSonucu liste, out string neden)
     {
         neden = "";
-        if (liste == null || liste.Durum != ListeDurum.Tamam) return s;
+        if (liste == null || liste.Durum != ListeDurum.Gecerli) return s;
         switch (s)
         {
             case CihazImza.Gecerli:
@@ -410,7 +410,7 @@ public static class Dogrulama
         Buffer.BlockCopy(d, 0, mesaj, 0, imzaBaslangici);
         int g = EcdsaDogrula(blob, mesaj, imza);
         // -1 denetim kuramadı; bu 'liste bozuk'tan ayrı bir durum.
-        R.Durum = g < 0 ? ListeDurum.DenetimHatasi : (g == 1 ? ListeDurum.Tamam : ListeDurum.ImzaYok);
+        R.Durum = g < 0 ? ListeDurum.DenetimHatasi : (g == 1 ? ListeDurum.Gecerli : ListeDurum.ImzaGecersiz);
         return R;
     }
     // ayrıştırma başarısızlığı
