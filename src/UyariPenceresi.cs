@@ -24,7 +24,7 @@ namespace ArayanNumara
             BoyutlanabilirKenar = false;
             ShowInTaskbar = false;
             Text = "Telefon hattı kontrolü";
-            ClientSize = Dpi.S(640, 600);
+            ClientSize = Dpi.S(640, 560);
 
             BaslikCubugu tb = new BaslikCubugu();
             tb.Urun = Text;
