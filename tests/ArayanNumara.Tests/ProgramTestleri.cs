@@ -37,6 +37,25 @@ namespace ArayanNumara.Tests
             }
         }
 
+        [Theory]
+        [InlineData("--demo --kablo-oynat coz")]
+        [InlineData("--durum zil")]
+        public void DemoVeSahne_AcilirVeHataYazmaz(string argumanlar)
+        {
+            string ayar = Path.Combine(Ortam.Kok, "sahne-" + argumanlar.GetHashCode());
+            Process p = Ortam.Baslat(ayar, "", argumanlar);
+            try
+            {
+                Assert.False(p.WaitForExit(8000));
+                Assert.False(File.Exists(Path.Combine(ayar, "TelraTro", "hata.log")));
+                Assert.False(File.Exists(Path.Combine(ayar, "TelraTro", "aramalar.csv")));
+            }
+            finally
+            {
+                if (!p.HasExited) p.Kill();
+            }
+        }
+
         [Fact]
         public void KabloKilavuzu_KarelerKlasoreYazilir_PencereAcilmaz()
         {
