@@ -49,8 +49,8 @@ namespace ArayanNumara
             if (s.Ikisi)
             {
                 Kaynak(g, R(190, 14, 110, 38), "2. HAT");
-                Kablo(g, u, o, new PointF(115, 52), FisKonumu(0, 0, t));
-                Kablo(g, u, o, new PointF(245, 52), FisKonumu(2, 0, t));
+                Kablo(g, u, o, new PointF(115, 52), FisKonumu(0, -1, t));
+                Kablo(g, u, o, new PointF(245, 52), FisKonumu(2, -1, t));
             }
             else
             {
