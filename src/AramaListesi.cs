@@ -145,6 +145,13 @@ namespace ArayanNumara
             if (_ustSatir < 0) { _ustSatir = 0; }
         }
 
+        // A taller control lowers EnUstSinir, so the top row is clamped again.
+        protected override void OnResize(EventArgs e)
+        {
+            Kirp();
+            base.OnResize(e);
+        }
+
         // --- Tekerlek + serit ---------------------------------------------------
 
         protected override void OnMouseWheel(MouseEventArgs e)

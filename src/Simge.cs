@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ArayanNumara
@@ -17,6 +18,9 @@ namespace ArayanNumara
         static Icon _kucuk;
         static Icon _boyda;
         static int _boydaBoy;
+
+        [DllImport("user32.dll")]
+        static extern bool DestroyIcon(IntPtr h);
 
         public static Icon Uygulama
         {
@@ -105,8 +109,10 @@ namespace ArayanNumara
 
                     var h = bmp.GetHicon();
                     // FromHandle does not own the handle; Clone returns an Icon holding its own
-                    // copy.
-                    return (Icon)Icon.FromHandle(h).Clone();
+                    // copy, so the handle from GetHicon is destroyed here.
+                    var simge = (Icon)Icon.FromHandle(h).Clone();
+                    DestroyIcon(h);
+                    return simge;
                 }
             }
             catch

@@ -49,6 +49,7 @@ BOOL SetProcessDPIAware(void) { return 1; }
 void *MonitorFromWindow(void *h, int bayrak) { return 0; }
 BOOL GetMonitorInfo(void *h, void *bilgi) { return 0; }
 BOOL ReleaseCapture(void) { return 1; }
+BOOL DestroyIcon(void *h) { return 1; }
 int SetProcessDpiAwareness(int d) { return 0; }
 int DwmSetWindowAttribute(void *h, int n, void *d, int boy) { return 0; }
 

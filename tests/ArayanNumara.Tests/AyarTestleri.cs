@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ArayanNumara.Tests
@@ -71,6 +73,19 @@ namespace ArayanNumara.Tests
             Ayar.GecmisiSil();
             Assert.False(File.Exists(Ayar.CsvYolu));
             Assert.Empty(Ayar.GecmisiOku(200));
+        }
+
+        [Fact]
+        public void GecmisListesi_UzayincaEnAlttakiKaydirmaSinirdaKalir()
+        {
+            var l = new AramaListesi { Width = 600, Height = Dpi.P(34) * 6 };
+            for (int i = 0; i < 20; i++) l.Ekle(new ListeSatiri(i.ToString()));
+            l.SeciliSira = 19;                  // en alta kaydırır
+            l.Height = Dpi.P(34) * 30;          // artık 20 satırın hepsi sığar
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(l, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, Dpi.P(34) + 1, 0) });
+            Assert.Equal(0, l.SeciliSira);      // ilk gövde satırı ilk kayıttır
+            l.Dispose();
         }
 
         [Fact]
