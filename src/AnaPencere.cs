@@ -421,21 +421,21 @@ namespace ArayanNumara
             {
                 while (!_dur)
                 {
-                    string yol = null, seri = null, surum = null;
+                    string seri = null, urun = null, yol = null;
                     bool varMi = false, baska = false;
                     int takilis = 0;
-                    ushort vid = 0;
-                    bool cdc = false, prolific = false;
-                    List<string> eglenceliPortlar = null;
+                    ushort bcd = 0;
+                    bool istenebilir = false, tam = false;
+                    List<string> gorulen = null;
                     try
                     {
-                        varMi = CidDevice.IsPresent(out yol, out seri, out baska, out takilis, out surum, out vid, out cdc, out prolific, out eglenceliPortlar);
+                        varMi = CidDevice.IsPresent(out seri, out urun, out baska, out takilis, out yol, out bcd, out istenebilir, out tam, out gorulen);
                     }
                     catch { }
 
                     // The cable reader gets the path only while the device is present; null is
                     // passed otherwise.
-                    if (_kablo != null) _kablo.YolAyarla(varMi ? surum : null);
+                    if (_kablo != null) _kablo.YolAyarla(varMi ? yol : null);
                     if (_kablo != null)
                     {
                         string kutu = _kablo.OkunanYol;
@@ -445,7 +445,7 @@ namespace ArayanNumara
                     }
                     if (_imza != null)
                     {
-                        try { _imza.Tur(varMi, surum, yol, seri, vid, cdc, prolific, eglenceliPortlar); }
+                        try { _imza.Tur(varMi, yol, seri, urun, bcd, istenebilir, tam, gorulen); }
                         catch { }
                     }
                     try
@@ -454,7 +454,7 @@ namespace ArayanNumara
                         // BeginInvoke throws, and those two exceptions end the loop.
                         if (IsHandleCreated && !IsDisposed)
                         {
-                            BeginInvoke((MethodInvoker)delegate { CihazDurumu(varMi, yol, seri, baska, takilis); });
+                            BeginInvoke((MethodInvoker)delegate { CihazDurumu(varMi, seri, urun, baska, takilis); });
                         }
                     }
                     catch (ObjectDisposedException) { break; }
