@@ -105,8 +105,8 @@ namespace ArayanNumara
             // on a 1366-wide area gives 1366.
             Rectangle alan = Screen.PrimaryScreen.WorkingArea;
             MinimumSize = new Size(Math.Min(Dpi.P(1000), alan.Width), Math.Min(Dpi.P(680), alan.Height));
-            int g = _bas.Genislik > 0 ? Dpi.P(_bas.Genislik) : Dpi.P(Ayar.PencereG);
-            int y = _bas.Yukseklik > 0 ? Dpi.P(_bas.Yukseklik) : Dpi.P(Ayar.PencereY2);
+            int g = _bas.Genislik > 0 ? Dpi.P(_bas.Genislik) : Dpi.P(Ayar.PencereGenislik);
+            int y = _bas.Yukseklik > 0 ? Dpi.P(_bas.Yukseklik) : Dpi.P(Ayar.PencereYukseklik);
             g = Math.Max(MinimumSize.Width, Math.Min(g, alan.Width));
             y = Math.Max(MinimumSize.Height, Math.Min(y, alan.Height));
             ClientSize = new Size(g, y);
@@ -1234,8 +1234,8 @@ namespace ArayanNumara
                 {
                     // Sizes are stored unscaled: a client width of 1500 at scale 1.25 is stored as
                     // 1200.
-                    Ayar.PencereG = (int)Math.Round((double)(((WindowState == FormWindowState.Normal) ? ClientSize.Width : r.Width) / Dpi.Olcek));
-                    Ayar.PencereY2 = (int)Math.Round((double)(((WindowState == FormWindowState.Normal) ? ClientSize.Height : r.Height) / Dpi.Olcek));
+                    Ayar.PencereGenislik = (int)Math.Round((WindowState == FormWindowState.Normal ? ClientSize.Width : r.Width) / Dpi.Olcek);
+                    Ayar.PencereYukseklik = (int)Math.Round((WindowState == FormWindowState.Normal ? ClientSize.Height : r.Height) / Dpi.Olcek);
                 }
                 for (int i = 0; i < _liste.Sutunlar.Count; i++)
                 {

@@ -19,11 +19,11 @@ namespace ArayanNumara
         /// </summary>
         public static string Klasor
         {
-            get { return System.IO.Path.Combine((Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)), "TelraTro"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TelraTro"); }
         }
 
-        public static string IniYolu { get { return System.IO.Path.Combine(Klasor, "ayarlar.ini"); } }
-        public static string CsvYolu { get { return System.IO.Path.Combine(Klasor, "aramalar.csv"); } }
+        public static string IniYolu { get { return Path.Combine(Klasor, "ayarlar.ini"); } }
+        public static string CsvYolu { get { return Path.Combine(Klasor, "aramalar.csv"); } }
 
         // ----- genel -----
         public static bool Ses = true;
@@ -39,7 +39,7 @@ namespace ArayanNumara
 
         public static bool TamEkran = false;
 
-        public static int PencereX = -1, PencereY = -1, PencereG = 1000, PencereY2 = 680;
+        public static int PencereX = -1, PencereY = -1, PencereGenislik = 1000, PencereYukseklik = 680;
         public static bool Buyutulmus = false;
 
         public static int CagriSayisi = 0;
@@ -149,8 +149,8 @@ namespace ArayanNumara
                 case "tam_ekran": TamEkran = Mantik(d, false); break;
                 case "x": PencereX = Tam(d, -1); break;
                 case "y": PencereY = Tam(d, -1); break;
-                case "genislik": PencereG = Tam(d, 1000); break;
-                case "yukseklik": PencereY2 = Tam(d, 680); break;
+                case "genislik": PencereGenislik = Tam(d, 1000); break;
+                case "yukseklik": PencereYukseklik = Tam(d, 680); break;
                 case "buyutulmus": Buyutulmus = Mantik(d, false); break;
                 case "cagri_sayisi": CagriSayisi = Math.Max(0, Tam(d, 0)); break;
             }
@@ -196,8 +196,8 @@ namespace ArayanNumara
                 s.AppendLine("[Pencere]");
                 s.AppendLine("x = " + PencereX);
                 s.AppendLine("y = " + PencereY);
-                s.AppendLine("genislik = " + PencereG);
-                s.AppendLine("yukseklik = " + PencereY2);
+                s.AppendLine("genislik = " + PencereGenislik);
+                s.AppendLine("yukseklik = " + PencereYukseklik);
                 s.AppendLine("buyutulmus = " + (Buyutulmus ? "1" : "0"));
                 s.AppendLine();
                 s.AppendLine("[Sutunlar]");

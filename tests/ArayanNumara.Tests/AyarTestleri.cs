@@ -15,18 +15,18 @@ namespace ArayanNumara.Tests
         [Fact]
         public void Ayarlar_KaydedilipGeriOkunur()
         {
-            Ayar.Ses = false; Ayar.Pano = true; Ayar.PencereX = 12; Ayar.PencereG = 1111; Ayar.Buyutulmus = true;
+            Ayar.Ses = false; Ayar.Pano = true; Ayar.PencereX = 12; Ayar.PencereGenislik = 1111; Ayar.Buyutulmus = true;
             Ayar.SutunGenislik["numara"] = 230;
             Ayar.Kaydet();
             Assert.Contains("ses = 0", File.ReadAllText(Ayar.IniYolu));
 
-            Ayar.Ses = true; Ayar.Pano = false; Ayar.PencereX = -1; Ayar.PencereG = 1000; Ayar.Buyutulmus = false;
+            Ayar.Ses = true; Ayar.Pano = false; Ayar.PencereX = -1; Ayar.PencereGenislik = 1000; Ayar.Buyutulmus = false;
             Ayar.SutunGenislik.Clear();
             Ayar.Yukle();
             Assert.False(Ayar.Ses);
             Assert.True(Ayar.Pano);
             Assert.Equal(12, Ayar.PencereX);
-            Assert.Equal(1111, Ayar.PencereG);
+            Assert.Equal(1111, Ayar.PencereGenislik);
             Assert.True(Ayar.Buyutulmus);
             Assert.Equal(230, Ayar.SutunGenislik["numara"]);
         }
