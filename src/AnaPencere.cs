@@ -582,11 +582,11 @@ namespace ArayanNumara
             _alt.Invalidate();
             // Logged only when the text changes, so a repeated poll result writes no repeat log
             // line.
-            string metin2 = d.TamMetin + (d.IptalNedeni.Length > 0 ? " (" + d.IptalNedeni + ")" : "");
-            if (metin2.Length > 0 && metin2 != _sonDurumGunlugu)
+            string metin = d.TamMetin + (d.IptalNedeni.Length > 0 ? " (" + d.IptalNedeni + ")" : "");
+            if (metin.Length > 0 && metin != _sonDurumGunlugu)
             {
-                _sonDurumGunlugu = metin2;
-                Ayar.Gunluge("[imza] durum satırı: " + metin2);
+                _sonDurumGunlugu = metin;
+                Ayar.Gunluge("[imza] durum satırı: " + metin);
             }
         }
 
@@ -595,12 +595,12 @@ namespace ArayanNumara
         {
             // In scene mode the driver is only checked for registration, never started, so
             // _surucuCalisiyor stays false there.
-            bool gosde = _bas.ZorlaDurum != null;
-            var s = gosde ? Cidv5Surucu.KayitDenetle(_bas.SurucuClsid) : Cidv5Surucu.Baslat(_bas.SurucuClsid);
+            bool sahneModu = _bas.ZorlaDurum != null;
+            var s = sahneModu ? Cidv5Surucu.KayitDenetle(_bas.SurucuClsid) : Cidv5Surucu.Baslat(_bas.SurucuClsid);
             // Registered means every result except KayitYok and DosyaYok; Yuklenemedi still counts
             // as registered.
             _surucuKayitli = (s != SurucuSonucu.KayitYok && s != SurucuSonucu.DosyaYok);
-            _surucuCalisiyor = (!gosde && s == SurucuSonucu.Tamam);
+            _surucuCalisiyor = (!sahneModu && s == SurucuSonucu.Tamam);
             switch (s)
             {
                 case SurucuSonucu.KayitYok:
@@ -616,7 +616,7 @@ namespace ArayanNumara
                     _surucuHata = "";
                     break;
             }
-            if (s != SurucuSonucu.Tamam && !gosde && !string.IsNullOrEmpty(Cidv5Surucu.SonHata))
+            if (s != SurucuSonucu.Tamam && !sahneModu && !string.IsNullOrEmpty(Cidv5Surucu.SonHata))
             {
                 Ayar.Gunluge("Sürücü: " + Cidv5Surucu.SonHata);
             }

@@ -229,12 +229,12 @@ namespace ArayanNumara
                 Rectangle tutamak = CubukTutamak();
                 // Travel is at least 1 so the division below never uses zero, even when the thumb
                 // fills the track.
-                int sSer = Math.Max(1, alan.Height - tutamak.Height);
+                int yol = Math.Max(1, alan.Height - tutamak.Height);
                 int piksel = e.Y - _cubukSurukle;
                 // Row offset follows the pixel distance from the press point, relative to the row
                 // at press time, so the thumb stays under the cursor. Example: 255 px of travel
                 // and EnUstSinir 30, so an 85 px drag moves 10 rows.
-                _ustSatir = _cubukUst + (int)Math.Round(piksel / (double)sSer * EnUstSinir);
+                _ustSatir = _cubukUst + (int)Math.Round(piksel / (double)yol * EnUstSinir);
                 Kirp();
                 Invalidate();
                 base.OnMouseMove(e);
@@ -335,26 +335,26 @@ namespace ArayanNumara
                 if (s.Genislik > 0) { sabitToplam += Dpi.P(s.Genislik); }
                 else { toplam += s.Esnek; }
             }
-            int esneksayi = Math.Max(0, kullanilabilir - sabitToplam);
+            int esnekAlan = Math.Max(0, kullanilabilir - sabitToplam);
             // The array is reused and reallocated only when the column count changes.
             if (_genislikler.Length != _sutunlar.Count) { _genislikler = new int[_sutunlar.Count]; }
             for (int i = 0; i < _sutunlar.Count; i++)
             {
                 ListeSutunu s = _sutunlar[i];
                 _genislikler[i] = s.Gizli ? 0 : s.Genislik > 0 ? Dpi.P(s.Genislik) :
-                    toplam <= 0 ? 0 : (int)Math.Round(esneksayi * s.Esnek / toplam);
+                    toplam <= 0 ? 0 : (int)Math.Round(esnekAlan * s.Esnek / toplam);
             }
             // Sabit genislikler sigmazsa oranla daralt, en az genisligin altina inme
             if (sabitToplam > kullanilabilir && sabitToplam > 0)
             {
                 // Only fixed columns are scaled, and none goes below its EnAz, so the total can
                 // still exceed the available width.
-                double orm = (double)kullanilabilir / sabitToplam;
+                double oran = (double)kullanilabilir / sabitToplam;
                 for (int i = 0; i < _sutunlar.Count; i++)
                 {
                     if (!_sutunlar[i].Gizli && _sutunlar[i].Genislik > 0)
                     {
-                        _genislikler[i] = Math.Max(Dpi.P(_sutunlar[i].EnAz), (int)(_genislikler[i] * orm));
+                        _genislikler[i] = Math.Max(Dpi.P(_sutunlar[i].EnAz), (int)(_genislikler[i] * oran));
                     }
                 }
             }

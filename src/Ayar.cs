@@ -229,9 +229,9 @@ namespace ArayanNumara
                     if (yeni) w.WriteLine(CsvBaslik);
                     w.WriteLine(string.Join(";", new[]
                     {
-                        A(k.Zaman.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)),
-                        A(k.Hat.ToString(CultureInfo.InvariantCulture)),
-                        A(k.Numara), A(k.Seri), A(k.Ek), A(k.HamZaman)
+                        Hucre(k.Zaman.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)),
+                        Hucre(k.Hat.ToString(CultureInfo.InvariantCulture)),
+                        Hucre(k.Numara), Hucre(k.Seri), Hucre(k.Ek), Hucre(k.HamZaman)
                     }));
                 }
             }
@@ -288,7 +288,7 @@ namespace ArayanNumara
         }
 
         // CSV hucresi: ic ice gecen ';' ve tirnaklari korur.
-        static string A(string s) { return "\"" + (s ?? "").Replace("\"", "\"\"") + "\""; }
+        static string Hucre(string s) { return "\"" + (s ?? "").Replace("\"", "\"\"") + "\""; }
 
         /// <summary>
         /// Splits on ';' only outside quotes, and "" inside quotes yields one quote. The last cell

@@ -117,8 +117,8 @@ namespace ArayanNumara
         static Size Sigdir(Size s)
         {
             // This always uses the primary screen, not the screen the parent window is on.
-            Rectangle cal = Screen.PrimaryScreen.WorkingArea;
-            return new Size(Math.Min(s.Width, cal.Width), Math.Min(s.Height, cal.Height));
+            Rectangle alan = Screen.PrimaryScreen.WorkingArea;
+            return new Size(Math.Min(s.Width, alan.Width), Math.Min(s.Height, alan.Height));
         }
 
         class Satir

@@ -130,7 +130,7 @@ namespace ArayanNumara
             int altY = Dpi.P(Genis ? 148 : 128);
 
             Rectangle numAlani = new Rectangle(bosluk, ustY, icGen, numYuk);
-            Rectangle altGer = new Rectangle(bosluk, altY, icGen, Dpi.P(28));
+            Rectangle altSatir = new Rectangle(bosluk, altY, icGen, Dpi.P(28));
 
             if (Hal == Durum.Yeni || Hal == Durum.Eski)
             {
@@ -145,13 +145,13 @@ namespace ArayanNumara
                     yerFont = Tema.Baslik;
                 Ciz.Yazi(g, NumaraGruplu, yerFont, renk, numAlani,
                     TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
-                MetaCiz(g, altGer);
+                MetaCiz(g, altSatir);
             }
             else if (zilMi)
             {
                 Ciz.Yazi(g, "Zil çalıyor…", Genis ? Tema.HeroNumaraBuyuk : Tema.HeroNumara, Tema.Vurgu, numAlani,
                     TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
-                Ciz.YaziSol(g, "Numara çözülüyor…", Tema.HeroDurum, Tema.Soluk, altGer);
+                Ciz.YaziSol(g, "Numara çözülüyor…", Tema.HeroDurum, Tema.Soluk, altSatir);
             }
             else
             {
@@ -176,7 +176,7 @@ namespace ArayanNumara
                 else if (Hal == Durum.CihazYok) mesaj = "Cihaz bulunamadı — USB kablosunu takın";
                 else if (Hal == Durum.HatYok)   mesaj = "Cihaz bağlı, telefon hattı algılanmıyor — RJ11 kablosunu kontrol edin";
                 else                            mesaj = "Hazır — gelen ilk arama burada görünecek";
-                Ciz.YaziSol(g, mesaj, Tema.HeroDurum, renk, altGer);
+                Ciz.YaziSol(g, mesaj, Tema.HeroDurum, renk, altSatir);
             }
         }
 
@@ -338,12 +338,12 @@ namespace ArayanNumara
                 }
             }
 
-            int ayırY = Height - Dpi.P(52);
+            int ayracY = Height - Dpi.P(52);
             // The footer notes are drawn only when the card is tall enough for the separator to
             // fall below the second row's bar, at about 104 + 40 px.
-            if (ayırY <= Dpi.P(104) + Dpi.P(40)) return;
+            if (ayracY <= Dpi.P(104) + Dpi.P(40)) return;
             using (Pen p = new Pen(Tema.Cizgi, Dpi.K(1)))
-                g.DrawLine(p, x, ayırY, x + gen, ayırY);
+                g.DrawLine(p, x, ayracY, x + gen, ayracY);
             Ciz.YaziSol(g, "Çubuk, hattaki sinyal etkinliğidir.", Tema.SinyalNot, Tema.IpucuMetin, new Rectangle(x, Height - Dpi.P(44), gen, Dpi.P(17)));
             Ciz.YaziSol(g, "P890N iki hatlıdır; 3–4 gösterilmez.", Tema.SinyalNot, Tema.IpucuMetin, new Rectangle(x, Height - Dpi.P(27), gen, Dpi.P(17)));
         }
@@ -472,11 +472,11 @@ namespace ArayanNumara
                     g.FillRectangle(sr, new Rectangle(0, 0, Dpi.P(3), Height));
                 g.Clip = eski; eski.Dispose();
             }
-            int agGen = TextRenderer.MeasureText(g, "Ayrıntılı bilgi", Tema.Govde).Width;
+            int bagGen = TextRenderer.MeasureText(g, "Ayrıntılı bilgi", Tema.Govde).Width;
             // The link rectangle is recomputed on every paint, and mouse handling tests against
             // the last painted one. Before the first paint it is empty, so no hover or click
             // registers.
-            _bag = new Rectangle(Width - Dpi.P(16) - agGen, 0, agGen, Height);
+            _bag = new Rectangle(Width - Dpi.P(16) - bagGen, 0, bagGen, Height);
             Ciz.YaziSol(g, Metin, Tema.Govde, Tema.Uyari,
                 new Rectangle(Dpi.P(18), 0, Math.Max(0, _bag.X - Dpi.P(28)), Height));
             Ciz.YaziSol(g, "Ayrıntılı bilgi", Tema.Govde, _bagUstunde ? Tema.Metin : Tema.Vurgu, _bag);

@@ -92,12 +92,12 @@ namespace ArayanNumara
         }
 
         /// <summary>Yuvarlak köşeli dikdörtgen yolu.</summary>
-        public static GraphicsPath Yol(Rectangle r, int y)
+        public static GraphicsPath Yol(Rectangle r, int yaricap)
         {
             // The caller owns and disposes the returned path.
             GraphicsPath gp = new GraphicsPath();
             // cap is the arc diameter, at least 1, so AddArc never receives a zero size.
-            int cap = Math.Max(1, y * 2);
+            int cap = Math.Max(1, yaricap * 2);
             // Shrinking by one pixel keeps the right and bottom arcs inside r, matching the border
             // in Kutu.
             Rectangle rr = new Rectangle(r.X, r.Y, r.Width - 1, r.Height - 1);
@@ -210,8 +210,8 @@ namespace ArayanNumara
         {
             // Points to pixels at the DPI in use, which may be forced. For example, 9 pt at 96 dpi
             // is 12 px, so em 0.5 gives 6 px.
-            float pt = f.GetHeight() > 0 ? f.SizeInPoints * Dpi.Sayi / 72f : f.Size;
-            return (float)(pt * em);
+            float piksel = f.GetHeight() > 0 ? f.SizeInPoints * Dpi.Sayi / 72f : f.Size;
+            return (float)(piksel * em);
         }
 
         /// <summary>Soldan sağa renk geçişli, yuvarlak köşeli dolgu.</summary>

@@ -141,7 +141,7 @@ namespace ArayanNumara
             if (cizgi < Dpi.P(120)) cizgi = Dpi.P(120);
 
             int y = Dpi.P(20) - _kaydir;
-            int sentYok = y;
+            int baslangicY = y;
             foreach (Blok blok in _bloklar)
             {
                 switch (blok.Tip)
@@ -168,12 +168,12 @@ namespace ArayanNumara
                         y += ph + Dpi.P(10);
                         break;
                     case BlokTipi.Madde:
-                        int cent = Dpi.P(20);
-                        int mh = Ciz.SarYukseklik(g, blok.Metin, Tema.Govde, cizgi - cent);
+                        int girinti = Dpi.P(20);
+                        int mh = Ciz.SarYukseklik(g, blok.Metin, Tema.Govde, cizgi - girinti);
                         using (SolidBrush b = new SolidBrush(Tema.Vurgu))
                             g.FillEllipse(b, yanp + Dpi.P(4), y + Dpi.P(7), Dpi.P(5), Dpi.P(5));
                         Ciz.YaziSar(g, blok.Metin, Tema.Govde, Tema.Soluk,
-                            new Rectangle(yanp + cent, y, cizgi - cent, mh));
+                            new Rectangle(yanp + girinti, y, cizgi - girinti, mh));
                         y += mh + Dpi.P(8);
                         break;
                     case BlokTipi.Kod:
@@ -230,10 +230,10 @@ namespace ArayanNumara
                 }
             }
             // _toplam is measured only while painting. It does not depend on the scroll offset,
-            // because both y and sentYok include it. CubukVar, EnFazla and the thumb use the
+            // because both y and baslangicY include it. CubukVar, EnFazla and the thumb use the
             // height from the last paint, so before the first paint the total is zero and no bar
             // shows.
-            _toplam = y - sentYok + Dpi.P(24);
+            _toplam = y - baslangicY + Dpi.P(24);
 
             // Çubuğun görünürlüğü değiştiyse metin genişliği değişir; yeniden çizilir
             if (CubukVar != _cizilenCubuk)

@@ -48,14 +48,14 @@ namespace ArayanNumara
             double[] frekans = { 880.0, 1174.7 };
             // 2866 / 22050 is about 0.13 s per tone. Two tones give 5732 samples, which is 11464
             // data bytes.
-            const int oRne = 2866; // ~130 ms
+            const int tonOrnek = 2866; // ~130 ms
             const int orneklemeHizi = 22050;
 
-            int toplamOrne = oRne * frekans.Length;
+            int toplamOrnek = tonOrnek * frekans.Length;
             var mem = new MemoryStream();
             var w = new BinaryWriter(mem);
 
-            int veri = toplamOrne * 2;
+            int veri = toplamOrnek * 2;
             // BinaryWriter writes these ASCII chars as one byte each. The RIFF size is the 36
             // header bytes after this field plus the data.
             w.Write(new[] { 'R', 'I', 'F', 'F' }); w.Write(36 + veri);
@@ -70,12 +70,12 @@ namespace ArayanNumara
             for (int t = 0; t < frekans.Length; t++)
             {
                 double f = frekans[t];
-                for (int i = 0; i < oRne; i++)
+                for (int i = 0; i < tonOrnek; i++)
                 {
                     double s = i / (double)orneklemeHizi;
                     // zarf runs from 0 to 1 within each tone. The rise covers the first 2% (about
                     // 57 samples), and (1 - zarf)^1.6 reaches 0 at the tone's end.
-                    double zarf = (double)i / oRne;
+                    double zarf = (double)i / tonOrnek;
                     // Kisa acilis, yumusak sonum.
                     double adim = Math.Min(1.0, zarf / 0.02) * Math.Pow(1.0 - zarf, 1.6);
                     // The peak stays below 9000, well inside the 16-bit range.

@@ -91,9 +91,9 @@ namespace ArayanNumara
                         // bitmap. The corner radius is at least 2; for example, 32 gives 6.
                         var r = new Rectangle(0, 0, boy - 1, boy - 1);
                         using (var yol = Ciz.Yol(r, Math.Max(2, boy / 5)))
-                        using (var fircа = new SolidBrush(Tema.Vurgu))
+                        using (var firca = new SolidBrush(Tema.Vurgu))
                         {
-                            g.FillPath(fircа, yol);
+                            g.FillPath(firca, yol);
                         }
 
                         // The letter is 52% of the side in pixels: 32 gives about 16.6.

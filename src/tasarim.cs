@@ -96,15 +96,15 @@ namespace ArayanNumara
 				}
 				g.SmoothingMode = eskiGm;
 			}
-			int e0 = r.Right + Dpi.P(9);
-			var yaziAlani = new Rectangle(e0, 0, Math.Max(0, Width - e0), Height);
+			int yaziX = r.Right + Dpi.P(9);
+			var yaziAlani = new Rectangle(yaziX, 0, Math.Max(0, Width - yaziX), Height);
 			Ciz.YaziSol(g, Text, Font, Enabled ? ForeColor : Tema.Pasif, yaziAlani);
 			if (Focused && ShowFocusCues)
 			{
-				var sg = TextRenderer.MeasureText(Text, Font).Width;
+				var yaziGen = TextRenderer.MeasureText(Text, Font).Width;
 				// The frame starts 3 px left of the text and is 6 px wider than it, which is the 6
 				// px reserved in TercihEdilenGenislik.
-				Ciz.OdakCercevesi(g, new Rectangle(yaziAlani.X - Dpi.P(3), Dpi.P(1), sg + Dpi.P(6), Height - Dpi.P(2)), Tema.Vurgu);
+				Ciz.OdakCercevesi(g, new Rectangle(yaziAlani.X - Dpi.P(3), Dpi.P(1), yaziGen + Dpi.P(6), Height - Dpi.P(2)), Tema.Vurgu);
 			}
 		}
 		protected override void OnPaintBackground(PaintEventArgs e) { }
@@ -255,16 +255,16 @@ namespace ArayanNumara
 					// keep negative coordinates on monitors left of or above the primary one.
 					var p = PointToClient(new Point(unchecked((short)(long)m.LParam),
 					                                 unchecked((short)((long)m.LParam >> 16))));
-					bool sv = p.X <= k, sg = p.X >= ClientSize.Width - k,
+					bool sol = p.X <= k, sag = p.X >= ClientSize.Width - k,
 					     ust = p.Y <= k,  alt = p.Y >= ClientSize.Height - k;
 					// Corners are tested before single edges so a point near a corner gives a
 					// diagonal resize.
-					if (ust && sv) { m.Result = (IntPtr)HTTOPLEFT;     return; }
-					if (ust && sg) { m.Result = (IntPtr)HTTOPRIGHT;    return; }
-					if (alt && sv) { m.Result = (IntPtr)HTBOTTOMLEFT; return; }
-					if (alt && sg) { m.Result = (IntPtr)HTBOTTOMRIGHT; return; }
-					if (sv)   { m.Result = (IntPtr)HTLEFT;   return; }
-					if (sg)   { m.Result = (IntPtr)HTRIGHT;  return; }
+					if (ust && sol) { m.Result = (IntPtr)HTTOPLEFT;     return; }
+					if (ust && sag) { m.Result = (IntPtr)HTTOPRIGHT;    return; }
+					if (alt && sol) { m.Result = (IntPtr)HTBOTTOMLEFT; return; }
+					if (alt && sag) { m.Result = (IntPtr)HTBOTTOMRIGHT; return; }
+					if (sol)   { m.Result = (IntPtr)HTLEFT;   return; }
+					if (sag)   { m.Result = (IntPtr)HTRIGHT;  return; }
 					if (ust)  { m.Result = (IntPtr)HTTOP;    return; }
 					if (alt)  { m.Result = (IntPtr)HTBOTTOM; return; }
 				}
