@@ -426,7 +426,7 @@ namespace ArayanNumara
             g.SetClip(govde);
             if (_satirlar.Count == 0)
             {
-                int txtH = System.Windows.Forms.TextRenderer.MeasureText("X", Tema.Govde).Height;
+                int txtH = TextRenderer.MeasureText("X", Tema.Govde).Height;
                 // The two empty-list lines sit just above and below the vertical middle of the
                 // body.
                 Rectangle merkez = new Rectangle(govde.X, govde.Y + govde.Height / 2 - txtH - Dpi.P(10), govde.Width, txtH + Dpi.P(8));
@@ -489,7 +489,7 @@ namespace ArayanNumara
             {
                 case HucreTipi.Rozet:
                     if (metin.Length == 0) { return; }
-                    int w = Math.Max(Dpi.P(22), System.Windows.Forms.TextRenderer.MeasureText(metin, Tema.ListeHat).Width + Dpi.P(14));
+                    int w = Math.Max(Dpi.P(22), TextRenderer.MeasureText(metin, Tema.ListeHat).Width + Dpi.P(14));
                     int h = Dpi.P(20);
                     Rectangle bt = new Rectangle(hr.X, hr.Y + (hr.Height - h) / 2, w, h);
                     // Hat value 2 gets the accent colours, and any other value gets the muted

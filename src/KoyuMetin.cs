@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 namespace ArayanNumara
@@ -202,10 +203,10 @@ namespace ArayanNumara
                             // The stripe is clipped to the rounded outline so that it follows the
                             // left corners. g.Clip returns a copy, which is put back and then
                             // disposed.
-                            using (System.Drawing.Drawing2D.GraphicsPath yol = Ciz.Yol(ik, Dpi.P(4)))
+                            using (GraphicsPath yol = Ciz.Yol(ik, Dpi.P(4)))
                             {
-                                System.Drawing.Region eski = g.Clip;
-                                g.SetClip(yol, System.Drawing.Drawing2D.CombineMode.Intersect);
+                                Region eski = g.Clip;
+                                g.SetClip(yol, CombineMode.Intersect);
                                 using (SolidBrush b = new SolidBrush(rt))
                                     g.FillRectangle(b, new Rectangle(ik.X, ik.Y, Dpi.P(3), ik.Height));
                                 g.Clip = eski; eski.Dispose();

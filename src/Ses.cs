@@ -33,7 +33,7 @@ namespace ArayanNumara
             }
             catch { }
 
-            try { System.Media.SystemSounds.Asterisk.Play(); } catch { }
+            try { SystemSounds.Asterisk.Play(); } catch { }
         }
 
         public static void Birak()

@@ -191,7 +191,7 @@ namespace ArayanNumara
 			Icon = Simge.Uygulama;
 		}
 
-		protected override System.Windows.Forms.CreateParams CreateParams
+		protected override CreateParams CreateParams
 		{
 			get
 			{

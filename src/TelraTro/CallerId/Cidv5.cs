@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -29,7 +30,7 @@ namespace TelraTro.CallerId
 
         static object _denetim;                   // surucu denetim nesnesi
         static Cidv5OlayAlici _alici;
-        static System.Runtime.InteropServices.ComTypes.IConnectionPoint _baglanti;
+        static IConnectionPoint _baglanti;
         static int _cerez;
         static bool _denendi;
         static bool _calisiyor;
@@ -99,14 +100,14 @@ namespace TelraTro.CallerId
             }
 
             Cidv5OlayAlici alici;
-            System.Runtime.InteropServices.ComTypes.IConnectionPointContainer kapsayici;
+            IConnectionPointContainer kapsayici;
             Guid arayuz;
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint baglanti;
+            IConnectionPoint baglanti;
             int cerez;
             try
             {
                 alici = new Cidv5OlayAlici();
-                kapsayici = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)nesne;
+                kapsayici = (IConnectionPointContainer)nesne;
 
                 arayuz = OlayArayuzu;
                 // The sink is advised before Start, so events raised by Start already reach it.
