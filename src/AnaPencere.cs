@@ -664,7 +664,7 @@ namespace ArayanNumara
             AramaKaydi k = new AramaKaydi();
             k.Zaman = c.ReceivedAt;
             // The line is clamped to 1 or 2: 0 becomes 1, 3 becomes 2.
-            k.Hat = c.Line < 1 ? 1 : (c.Line > 2 ? 2 : c.Line);
+            k.Hat = AramaKaydi.HatKis(c.Line);
             // When the driver did not report the line itself, the line that was ringing is used
             // instead.
             if (_zilAktif && !c.LineFromDriver) k.Hat = _zilHat;
@@ -727,7 +727,7 @@ namespace ArayanNumara
             _hero.Hat = k.Hat;
             _hero.Saat = k.Zaman.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
             _hero.Tarih = k.Zaman.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
-            _hero.Model = string.IsNullOrEmpty(_cihazUrun) ? "P890N" : _cihazUrun;
+            _hero.Model = string.IsNullOrEmpty(_cihazUrun) ? Marka.Model : _cihazUrun;
             _hero.Seri = string.IsNullOrEmpty(k.Seri) ? "—" : k.Seri;
             _hero.AramaAni = k.Zaman;
             BugunuGuncelle();
@@ -808,7 +808,7 @@ namespace ArayanNumara
                 _hero.Hat = k0.Hat;
                 _hero.Saat = k0.Zaman.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 _hero.Tarih = k0.Zaman.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
-                _hero.Model = "P890N";
+                _hero.Model = Marka.Model;
                 _hero.Seri = k0.Seri;
                 _hero.AramaAni = k0.Zaman;
             }
@@ -917,7 +917,7 @@ namespace ArayanNumara
 
             if (_cihazVar)
             {
-                _cihaz.Model = string.IsNullOrEmpty(_cihazUrun) ? "P890N" : _cihazUrun;
+                _cihaz.Model = string.IsNullOrEmpty(_cihazUrun) ? Marka.Model : _cihazUrun;
                 _cihaz.Seri = string.IsNullOrEmpty(_cihazSeri) ? "—" : _cihazSeri;
                 if (!_surucuCalisiyor && !_bas.Demo && _bas.ZorlaDurum == null)
                 {
@@ -988,7 +988,7 @@ namespace ArayanNumara
         private void DemoKur()
         {
             _cihazVar = true;
-            _cihazUrun = "P890N";
+            _cihazUrun = Marka.Model;
             _cihazSeri = "000000000000";
             _surucuKayitli = true;
             _surucuCalisiyor = true;

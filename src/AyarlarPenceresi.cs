@@ -164,7 +164,7 @@ namespace ArayanNumara
             {
                 string ini = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.Personal),
-                    "caller_id.ini");
+                    CallerIdIni.DOSYA);
                 if (!File.Exists(ini))
                     return "caller_id.ini bulunamadı (varsayılan 11 hane geçerlidir).";
                 foreach (string s in File.ReadAllLines(ini))

@@ -331,7 +331,7 @@ namespace ArayanNumara
 		[DllImport("user32.dll")]
 		static extern IntPtr SendMessage(IntPtr h, int m, IntPtr w, IntPtr l);
 
-		const int WM_NCLBUTTONDOWN = 0x00A1, HTCAPTION = 2;
+		const int WM_NCLBUTTONDOWN = 0x00A1, HTCAPTION = 2, WM_NCHITTEST = 0x0084;
 
 		public string[] Menuler = new string[0];
 		public string Urun = Marka.Baslik;
@@ -543,7 +543,7 @@ namespace ArayanNumara
 
 		protected override void WndProc(ref Message m)
 		{
-			if (m.Msg == 0x0084)
+			if (m.Msg == WM_NCHITTEST)
 			{
 				var yerel = PointToClient(new Point((short)(long)m.LParam, (short)((long)m.LParam >> 16)));
 				if (yerel.Y <= Dpi.P(5))
