@@ -311,7 +311,7 @@ namespace ArayanNumara
 		[StructLayout(LayoutKind.Sequential)]
 		struct MINMAXINFO
 		{
-			public POINT r1;
+			public POINT ayrilmis;
 			public POINT enBuyukBoy;
 			public POINT enBuyukKonum;
 			public POINT enAzIz;
